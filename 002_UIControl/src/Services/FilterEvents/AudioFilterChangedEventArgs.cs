@@ -1,0 +1,9 @@
+using UIControl.Services;
+
+namespace UIControl.Services.FilterEvents
+{
+    /// <summary>
+    /// Handler signature for audio filter changes; carries AudioFilterChangedEventArgs.
+    /// </summary>
+    public delegate void AudioFilterChangedEventHandler(object sender, AudioFilterChangedEventArgs e);
+}
