@@ -11,6 +11,7 @@ using UIControl.Interfaces;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Path = System.IO.Path;
+using FilterEvents = UIControl.Services.FilterEvents;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Colors = System.Windows.Media.Colors;

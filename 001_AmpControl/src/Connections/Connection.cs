@@ -92,9 +92,9 @@ public class Connection
 
     private void usb_OnSpecifiedDeviceArrived(object? sender, EventArgs e)
     {
-        // An arrival is handled only from DeviceClosed, so a repeated arrival does not restart
-        // polling.
-        if (ActiveDevice.State != StateType.DeviceClosed)
+        // An arrival is handled only from the uninitialised state, so a repeated arrival does not
+        // restart polling.
+        if (ActiveDevice.State != StateType.NotInitialisationState)
         {
             return;
         }

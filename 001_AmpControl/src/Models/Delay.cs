@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 
 using AmpControl.Events;
-using AmpControl.Interfaces;
 
 using Caliburn.Micro;
 

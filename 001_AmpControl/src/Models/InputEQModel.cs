@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 
 using AmpControl.Core.InputEQ;
 
-using UIControl.Services.PresetService;
-
 namespace AmpControl.Models
 {
     /// <summary>
@@ -26,7 +24,7 @@ namespace AmpControl.Models
             // The list is new but holds the same Filter objects as the view model, so later edits
             // there show here too.
             this.FiltersList = new ObservableCollection<Filter>();
-            foreach (var filter in viewModel.FiltersList)
+            foreach (Filter filter in viewModel.FiltersList)
             {
                 this.FiltersList.Add(filter);
             }

@@ -36,7 +36,7 @@ namespace AmpControl.Models
 
             // New list, same Filter objects as the view model.
             this.FiltersList = new ObservableCollection<Filter>();
-            foreach (var filter in viewModel.FiltersList)
+            foreach (Filter filter in viewModel.FiltersList)
             {
                 this.FiltersList.Add(filter);
             }

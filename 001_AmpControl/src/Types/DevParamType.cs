@@ -3,7 +3,7 @@ namespace AmpControl.Types
     public enum DevParamType
     {
         /// <summary>
-        /// Null is 0 and the rest run from 1 to 6 in order, DevStatus being 6.
+        /// Null is 0 and the rest run from 1 to 7 in order, DevStatus being 6 and Update 7.
         /// </summary>
         Null = 0,
         InputRouting,
@@ -11,6 +11,7 @@ namespace AmpControl.Types
         OutTop,
         OutSub,
         Info,
-        DevStatus
+        DevStatus,
+        Update
     }
 }

@@ -671,7 +671,7 @@ namespace AmpControl.ViewModels
                 this.StartWriteData();
                 this.CheckControllerCapacity();
             }
-            else if (usbArgs.ActiveDevice.State == StateType.DeviceNotConnected)
+            else if (usbArgs.ActiveDevice.State == StateType.NotInitialisationState)
             {
                 this.DisconnectDevice();
             }
@@ -832,7 +832,7 @@ namespace AmpControl.ViewModels
             }
             else
             {
-                this.usb.SendCommand(new TransferController((byte)DevComandType.CommandWrite, (byte)DevParamType.Status), false);
+                this.usb.SendCommand(new TransferController((byte)DevComandType.CommandWrite, (byte)DevParamType.DevStatus), false);
             }
         }
 
@@ -861,7 +861,7 @@ namespace AmpControl.ViewModels
         #region ChangedActiveItemView
         private void ShowView(IScreen view)
         {
-            this.ActivateItem(view);
+            this.ActivateItemAsync(view);
         }
 
         public void ShowAllViews()

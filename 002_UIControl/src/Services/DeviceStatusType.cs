@@ -8,6 +8,10 @@ namespace UIControl.Services
         UnActive = 0,
         Active = 1,
         Standby = 2,
-        Emergency = 3
+        Emergency = 3,
+        None = 4,
+        NormalWork = 5,
+        PowerError = 6,
+        ThermalError = 7
     }
 }

@@ -4,7 +4,6 @@ using AmpControl.Helpers.Services;
 using AmpControl.Models;
 using Caliburn.Micro;
 using Core.Converters;
-using Core.Extensions.ObservableObject;
 using Core.RelayCommand.Command;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -30,7 +29,7 @@ public class InputEQViewModel : Screen
     private IFilter _selectedFilter;
     private readonly List<FilterType> _aviableTypes = new()
     {
-        FilterType.PEQ, FilterType.PEQHighPass, FilterType.PEQLowPass, FilterType.PEQHighShelf, FilterType.PEQLowShelf
+        FilterType.PEQ, FilterType.HP_BW12, FilterType.LP_BW12, FilterType.HI_SHELF, FilterType.LO_SHELF
     };
 
     private bool _isChanged;

@@ -3,7 +3,6 @@ using AmpControl.Extensions;
 using AmpControl.Models;
 using AmpControl.Types;
 using Caliburn.Micro;
-using Core.Extensions.ObservableObject;
 using System;
 using System.Collections.Generic;
 using UIControl.Services;
@@ -198,7 +197,7 @@ public class InputRoutingViewModel : Screen
     public InputRoutingViewModel()
     {
         DisplayName = "1";
-        PriorityValue = new Priority(ChannelType.Left, 0, 0, 0, 0, false, false, 0);
+        PriorityValue = new Priority(ChannelType.Channel_L, 0, 0, 0, 0, false, false, 0);
         // The PriorityValue setter sets IsChanged, so it is cleared here to start with nothing
         // pending.
         IsChanged = false;
@@ -273,7 +272,7 @@ public class InputRoutingViewModel : Screen
         // Left shows as Right.
         if (_isPriorityMenuItem)
         {
-            if (PriorityValue.Channel == ChannelType.Left)
+            if (PriorityValue.Channel == ChannelType.Channel_L)
             {
                 IsPriorityChannel_L = true;
                 IsPriorityChannel_R = false;

@@ -3,8 +3,6 @@ using AmpControl.Core.Types;
 using AmpControl.Events;
 using AmpControl.Helpers.Services;
 using AmpControl.Models;
-using AmpControl.Services.ColorTheme;
-using AmpControl.WPF;
 using Caliburn.Micro;
 using Core.Converters;
 using Core.RelayCommand.Command;
@@ -269,20 +267,20 @@ namespace AmpControl.Core.OutputEQ
 
             switch (model)
             {
-                case "BELSAVIK1000":
+                case "AXS1000":
                     threshold = 44.7;
                     RMSLimiterMaxThresholdValue = 53.2;
                     // The max power depends on OutputEQType, so OutputEQType must be assigned
                     // before this runs.
-                    RMSLimiterMaxPowerValue = OutputEQType == OutputEQTypes.OutputEQ ? 300 : 500;
+                    RMSLimiterMaxPowerValue = OutputEQType == OutputEQTypes.OutputTopEQ ? 300 : 500;
                     break;
 
-                case "BELSAVIK4000":
+                case "AXS4000":
                     threshold = 89.5;
 
-                    RMSLimiterMaxPowerValue = OutputEQType == OutputEQTypes.OutputEQ ? 1000 : 2000;
+                    RMSLimiterMaxPowerValue = OutputEQType == OutputEQTypes.OutputTopEQ ? 1000 : 2000;
 
-                    RMSLimiterMaxThresholdValue = OutputEQType == OutputEQTypes.OutputEQ ? 63.8 : 127.6;
+                    RMSLimiterMaxThresholdValue = OutputEQType == OutputEQTypes.OutputTopEQ ? 63.8 : 127.6;
                     break;
             }
             if (LimiterValue == null)
@@ -308,40 +306,40 @@ namespace AmpControl.Core.OutputEQ
                 {
                     Filter filter = new Filter(i);
                     filter.ModelPropertyChanged.ParameterChanged += IsFilterPropertyChanged;
-                    if (OutputEQType == OutputEQTypes.OutputEQ)
+                    if (OutputEQType == OutputEQTypes.OutputTopEQ)
                     {
                         // Filter 0 is limited to high-pass types. On the sub channel filter 3 is
                         // limited to low-pass types, and the rest allow the general set.
                         if (i == 0)
-                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.Highpass, FilterType.Linkwitz });
+                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.HP_BW12, FilterType.HP_BW24 });
                         else
                             FilterService.SetAviableFilterTypes(
                                 filter,
                                 new()
                                 {
-                                    FilterType.Peak,
-                                    FilterType.LowShelf,
-                                    FilterType.HighShelf,
-                                    FilterType.Lowpass,
-                                    FilterType.Highpass
+                                    FilterType.PEQ,
+                                    FilterType.LO_SHELF,
+                                    FilterType.HI_SHELF,
+                                    FilterType.LP_BW12,
+                                    FilterType.HP_BW12
                                 });
                     }
                     else if (OutputEQType == OutputEQTypes.OutputSubEQ)
                     {
                         if (i == 0)
-                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.Highpass, FilterType.Linkwitz });
+                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.HP_BW12, FilterType.HP_BW24 });
                         else if (i == 3)
-                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.Lowpass, FilterType.Linkwitz2 });
+                            FilterService.SetAviableFilterTypes(filter, new() { FilterType.LP_BW12, FilterType.LP_BW24 });
                         else
                             FilterService.SetAviableFilterTypes(
                                 filter,
                                 new()
                                 {
-                                    FilterType.Peak,
-                                    FilterType.LowShelf,
-                                    FilterType.HighShelf,
-                                    FilterType.Lowpass,
-                                    FilterType.Highpass
+                                    FilterType.PEQ,
+                                    FilterType.LO_SHELF,
+                                    FilterType.HI_SHELF,
+                                    FilterType.LP_BW12,
+                                    FilterType.HP_BW12
                                 });
                     }
 
@@ -539,7 +537,7 @@ namespace AmpControl.Core.OutputEQ
         private void Cleare()
         {
             if (MessageBox.Show("Do you want to clear this filter?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
-            if (OutputEQType == OutputEQTypes.OutputEQ)
+            if (OutputEQType == OutputEQTypes.OutputTopEQ)
                 TopCleare(SelectedFilter);
             else
                 SubCleare(SelectedFilter);
@@ -555,19 +553,19 @@ namespace AmpControl.Core.OutputEQ
             {
                 case 0:
                     filter.Frequency = 100;
-                    filter.EQFilterType = FilterType.Highpass;
+                    filter.EQFilterType = FilterType.HP_BW12;
                     break;
                 case 1:
                     filter.Frequency = 500;
-                    filter.EQFilterType = FilterType.Peak;
+                    filter.EQFilterType = FilterType.PEQ;
                     break;
                 case 2:
                     filter.Frequency = 2000;
-                    filter.EQFilterType = FilterType.Peak;
+                    filter.EQFilterType = FilterType.PEQ;
                     break;
                 case 3:
                     filter.Frequency = 5000;
-                    filter.EQFilterType = FilterType.Peak;
+                    filter.EQFilterType = FilterType.PEQ;
                     break;
             }
 
@@ -585,19 +583,19 @@ namespace AmpControl.Core.OutputEQ
             {
                 case 0:
                     filter.Frequency = 100;
-                    filter.EQFilterType = FilterType.Highpass;
+                    filter.EQFilterType = FilterType.HP_BW12;
                     break;
                 case 1:
                     filter.Frequency = 500;
-                    filter.EQFilterType = FilterType.Peak;
+                    filter.EQFilterType = FilterType.PEQ;
                     break;
                 case 2:
                     filter.Frequency = 2000;
-                    filter.EQFilterType = FilterType.Peak;
+                    filter.EQFilterType = FilterType.PEQ;
                     break;
                 case 3:
                     filter.Frequency = 10000;
-                    filter.EQFilterType = FilterType.Lowpass;
+                    filter.EQFilterType = FilterType.LP_BW12;
                     break;
             }
 
@@ -613,7 +611,7 @@ namespace AmpControl.Core.OutputEQ
         internal void Reset()
         {
             if (MessageBox.Show("Do you want to reset all configuration?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No) return;
-            if (OutputEQType == OutputEQTypes.OutputEQ)
+            if (OutputEQType == OutputEQTypes.OutputTopEQ)
             {
                 foreach (var item in FiltersList)
                 {

@@ -78,7 +78,7 @@ namespace AmpControl.Core.OutputEQ
 
         private void OpenPresetDialog()
         {
-            var fileExt = OutputEQ.OutputEQType == OutputEQTypes.OutputEQ ? ".spkt" : ".spks";
+            var fileExt = OutputEQ.OutputEQType == OutputEQTypes.OutputTopEQ ? ".spkt" : ".spks";
 
             if (IsAdminMod)
             {

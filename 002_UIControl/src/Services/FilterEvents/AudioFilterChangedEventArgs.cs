@@ -1,3 +1,4 @@
+using System;
 using UIControl.Services;
 
 namespace UIControl.Services.FilterEvents
@@ -6,4 +7,11 @@ namespace UIControl.Services.FilterEvents
     /// Handler signature for audio filter changes; carries AudioFilterChangedEventArgs.
     /// </summary>
     public delegate void AudioFilterChangedEventHandler(object sender, AudioFilterChangedEventArgs e);
+
+    /// <summary>
+    /// Data of an audio filter change; the sender carries the filter state.
+    /// </summary>
+    public class AudioFilterChangedEventArgs : EventArgs
+    {
+    }
 }
