@@ -63,6 +63,13 @@ namespace UIControl
             CommandManager.RegisterClassCommandBinding(typeof(CustomSlider), new CommandBinding(MouseWheelCommandDown, OnMouseWheelCommandDown));
 
         }
+        protected override void OnMouseWheel(MouseWheelEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            (e.Delta > 0 ? MouseWheelCommandUp : MouseWheelCommandDown).Execute(null, this);
+            e.Handled = true;
+        }
+
         protected static void OnMouseWheelCommandUp(object sender, ExecutedRoutedEventArgs e)
         {
             var slider = sender as CustomSlider; if (slider is null)

@@ -44,9 +44,9 @@ namespace UIControl
             set { SetValue(MinimumProperty, value); }
         }
 
-        public bool Value
+        public double Value
         {
-            get { return (bool)GetValue(ValueProperty); }
+            get { return (double)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
         }
 

@@ -15,7 +15,7 @@ namespace UIControl
         static SpecificFilterControl()
         {
             //重写默认类型
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(InAndOutLevelsControl), new FrameworkPropertyMetadata(typeof(InAndOutLevelsControl)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(SpecificFilterControl), new FrameworkPropertyMetadata(typeof(SpecificFilterControl)));
         }
         #endregion 构造函数
     }
