@@ -603,18 +603,18 @@ namespace UIControl
                         switch (dragSide)
                         {
                             case DragSide.Up:
-                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 || selectedFilter.EQFilterType != FilterType.LP_BW12)
+                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 && selectedFilter.EQFilterType != FilterType.LP_BW12)
                                 {
-                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 || selectedFilter.EQFilterType != FilterType.HP_BW12)
+                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 && selectedFilter.EQFilterType != FilterType.HP_BW12)
                                     {
                                         selectedFilter.Boost = pointfiltro;
                                     }
                                 }
                                 break;
                             case DragSide.Down:
-                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 || selectedFilter.EQFilterType != FilterType.LP_BW12)
+                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 && selectedFilter.EQFilterType != FilterType.LP_BW12)
                                 {
-                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 || selectedFilter.EQFilterType != FilterType.HP_BW12)
+                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 && selectedFilter.EQFilterType != FilterType.HP_BW12)
                                     {
                                         selectedFilter.Boost = pointfiltro;
                                     }
@@ -630,18 +630,18 @@ namespace UIControl
                                 break;
                             case DragSide.All:
                                 selectedFilter.Frequency = pointX;
-                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 || selectedFilter.EQFilterType != FilterType.LP_BW12)
+                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 && selectedFilter.EQFilterType != FilterType.LP_BW12)
                                 {
-                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 || selectedFilter.EQFilterType != FilterType.HP_BW12)
+                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 && selectedFilter.EQFilterType != FilterType.HP_BW12)
                                     {
                                         selectedFilter.Boost = pointfiltro;
                                     }
                                 }
                                 break;
                             case DragSide.Q:
-                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 || selectedFilter.EQFilterType != FilterType.LP_BW12)
+                                if (selectedFilter.EQFilterType != FilterType.LP_BW24 && selectedFilter.EQFilterType != FilterType.LP_BW12)
                                 {
-                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 || selectedFilter.EQFilterType != FilterType.HP_BW12)
+                                    if (selectedFilter.EQFilterType != FilterType.HP_BW24 && selectedFilter.EQFilterType != FilterType.HP_BW12)
                                     {
                                         double q = map(140, 0, 10, 0.1, point.X - (startPoint.X - qOffset));
                                         // Q is limited to 0.3 to 10, even though the pixel mapping

@@ -1,7 +1,9 @@
 // Stand-in for the USB HID library and the amplifier behind it: no registry serves the library and
 // no amplifier is attached here. Opened, it reports one attached amplifier with its vendor and
 // product ids and answers each feature report as the amplifier does, from its own state, raising
-// the reply after the write has returned on the writer's synchronization context.
+// the reply after the write has returned on the writer's synchronization context. After the last
+// update package it restarts as the amplifier does: it leaves and comes back, reporting the
+// firmware version that the image's first byte gives.
 using System;
 using System.Threading;
 
@@ -33,6 +35,8 @@ namespace UsbLibrary
         private const byte FRAME_PARAM = 1;
         private const byte FRAME_COMMAND = 2;
         private const byte CMD_GET_DEVICE_INFO = 2;
+        private const byte UPDATE_PACKAGE = 7;
+        private const int LAST_PACKAGE_COUNT = 65535;
         private const byte PARAM_INPUT_ROUTING = 1;
         private const byte PARAM_INPUT_EQ = 2;
         private const byte PARAM_OUT_TOP = 3;
@@ -42,6 +46,8 @@ namespace UsbLibrary
         private const byte CODE_OUT_TOP_FIRST = 3;
         private const byte CODE_OUT_SUB_FIRST = 10;
         private const int FILTER_SIZE = 8;
+        private const byte FILTER_LP_BW12 = 3;
+        private const byte FILTER_HP_BW12 = 4;
 
         /// <summary>
         /// Where each output section starts in an output block, in the order of its codes: gain,
@@ -52,29 +58,23 @@ namespace UsbLibrary
 
         #region Amplifier state
         private const byte MODEL = 8;
-        private const byte FW_VERSION = 13;
+        private byte _fwVersion = 13;
+        private int _receivedFwVersion = -1;
         private const byte HW_VERSION = 10;
         private const byte AMP_STATUS_NORMAL = 1;
         private const short LEVEL_FLOOR = -600;
 
         private readonly byte[] _inputRouting = new byte[14];
         private readonly byte[] _inputEQ = NewFilters(new byte[4 * FILTER_SIZE], 0);
-        private readonly byte[] _outTop = NewOutputBlock();
-        private readonly byte[] _outSub = NewOutputBlock();
+        private readonly byte[] _outTop = NewOutputBlock(false);
+        private readonly byte[] _outSub = NewOutputBlock(true);
         #endregion
 
         private bool _isOpen;
 
         public event EventHandler OnSpecifiedDeviceArrived;
 
-        /// <summary>
-        /// The stand-in amplifier is never unplugged.
-        /// </summary>
-        public event EventHandler OnSpecifiedDeviceRemoved
-        {
-            add { }
-            remove { }
-        }
+        public event EventHandler OnSpecifiedDeviceRemoved;
 
         public event DataRecievedEventHandler OnDataRecieved;
 
@@ -82,7 +82,8 @@ namespace UsbLibrary
         public int ProductId { get; set; }
 
         /// <summary>
-        /// The real port listens for device messages at this window; here no device comes or goes.
+        /// The real port listens for device messages at this window; here only the update's restart
+        /// makes the device go and come.
         /// </summary>
         public void RegisterHandle(nint handle)
         {
@@ -111,19 +112,44 @@ namespace UsbLibrary
         /// </summary>
         public void WriteFeatureReport(byte reportId, byte[] data, ref byte[] receive)
         {
+            int count = data[1] | (data[2] << 8);
             int length = data[3] | (data[4] << 8);
             byte[] message = new byte[length];
             Array.Copy(data, MESSAGE_HEADER_SIZE, message, 0, length);
 
             byte[] reply = this.Answer(message);
+            Post(() => this.OnDataRecieved?.Invoke(this, new DataRecievedEventArgs(reply)));
+
+            if (message[0] != UPDATE_PACKAGE)
+            {
+                return;
+            }
+
+            if (count == 0 || this._receivedFwVersion < 0)
+            {
+                this._receivedFwVersion = message[3];
+            }
+
+            if (count == LAST_PACKAGE_COUNT)
+            {
+                // The amplifier restarts on its new firmware: it leaves the bus and comes back.
+                this._fwVersion = (byte)this._receivedFwVersion;
+                this._receivedFwVersion = -1;
+                Post(() => this.OnSpecifiedDeviceRemoved?.Invoke(this, EventArgs.Empty));
+                Post(() => this.OnSpecifiedDeviceArrived?.Invoke(this, EventArgs.Empty));
+            }
+        }
+
+        private static void Post(Action raise)
+        {
             SynchronizationContext context = SynchronizationContext.Current;
             if (context != null)
             {
-                context.Post(_ => this.OnDataRecieved?.Invoke(this, new DataRecievedEventArgs(reply)), null);
+                context.Post(_ => raise(), null);
             }
             else
             {
-                ThreadPool.QueueUserWorkItem(_ => this.OnDataRecieved?.Invoke(this, new DataRecievedEventArgs(reply)));
+                ThreadPool.QueueUserWorkItem(_ => raise());
             }
         }
 
@@ -131,7 +157,7 @@ namespace UsbLibrary
         {
             if (message[0] == FRAME_COMMAND && message[1] == CMD_GET_DEVICE_INFO)
             {
-                return Reply(STATUS_DATA, PARAM_INFO, new byte[] { MODEL, FW_VERSION, HW_VERSION });
+                return Reply(STATUS_DATA, PARAM_INFO, new byte[] { MODEL, this._fwVersion, HW_VERSION });
             }
 
             // Other commands and the update packages, [7, length(2), section], are acknowledged.
@@ -245,11 +271,18 @@ namespace UsbLibrary
         }
 
         /// <summary>
-        /// Gain 0, four filters, a 4 ohm limiter at 10 V and 25 W, and no delay.
+        /// Gain 0, four filters (a high-pass first, and on the sub output a low-pass last), a 4 ohm
+        /// limiter at 10 V and 25 W, and no delay.
         /// </summary>
-        private static byte[] NewOutputBlock()
+        private static byte[] NewOutputBlock(bool isSub)
         {
             byte[] block = NewFilters(new byte[42], 4);
+            block[4 + 1] = FILTER_HP_BW12;
+            if (isSub)
+            {
+                block[4 + (3 * FILTER_SIZE) + 1] = FILTER_LP_BW12;
+            }
+
             block[36] = 100;
             block[38] = 4;
             block[39] = 250;

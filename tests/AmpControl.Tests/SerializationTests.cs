@@ -45,14 +45,14 @@ namespace AmpControl.Tests
         }
 
         [Fact]
-        public void FlagRoundTripsAndMissingOrForeignFilesThrow()
+        public void FlagRoundTripsForeignFileGivesNullAndMissingFileThrows()
         {
             string path = Path.GetTempFileName();
             BinarySerialization.Serialize(true, path);
             Assert.True((bool)BinarySerialization.Deserialize(path));
 
             File.WriteAllText(path, "not a saved object");
-            Assert.ThrowsAny<Exception>(() => BinarySerialization.Deserialize(path));
+            Assert.Null(BinarySerialization.Deserialize(path));
             File.Delete(path);
             Assert.ThrowsAny<Exception>(() => BinarySerialization.Deserialize(path));
         }

@@ -25,13 +25,20 @@ namespace Core.Serialization
         }
 
         /// <summary>
-        /// Throws where the file is missing or holds no such graph.
+        /// Throws where the file is missing; gives null where it holds no saved object.
         /// </summary>
         public static object Deserialize(string path)
         {
             using (FileStream stream = File.OpenRead(path))
             {
-                return CreateFormatter().Deserialize(stream);
+                try
+                {
+                    return CreateFormatter().Deserialize(stream);
+                }
+                catch (SerializationException)
+                {
+                    return null;
+                }
             }
         }
 

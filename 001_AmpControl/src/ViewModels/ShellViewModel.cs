@@ -18,6 +18,7 @@ namespace AmpControl.ViewModels
     using AmpControl.Core.OutputEQ;
     using AmpControl.Core.Services;
     using AmpControl.Core.Types;
+    using AmpControl.Helpers;
     using AmpControl.Models;
     using AmpControl.Types;
 
@@ -388,6 +389,7 @@ namespace AmpControl.ViewModels
 
             set
             {
+                this.SureToClose();
                 this._selectedModel = value;
                 this.ModelWithConnectStatus = this._selectedModel;
                 if (this._selectedModel != null)
@@ -400,8 +402,6 @@ namespace AmpControl.ViewModels
                 }
 
                 this.NotifyOfPropertyChange(() => this.SelectedModel);
-
-                this.SureToClose();
 
                 if (!DeviceState)
                 {
@@ -1021,7 +1021,7 @@ namespace AmpControl.ViewModels
             {
                 try
                 {
-                    CompletedDownloadedUpdatesList(XmlSerialization.Deserialize("https://updates.example/DOCz/update/AXS/" + name, this.usb.ActiveDevice.Model.ToString(), (int)this.usb.ActiveDevice.HW_Version));
+                    CompletedDownloadedUpdatesList(XmlSerialization.Deserialize(StaticElements.UpdatesLink + name, this.usb.ActiveDevice.Model.ToString(), (int)this.usb.ActiveDevice.HW_Version));
                 }
                 catch
                 {
@@ -1034,7 +1034,7 @@ namespace AmpControl.ViewModels
                 System.IO.Stream reader = null;
                 try
                 {
-                    System.Net.WebRequest request = System.Net.WebRequest.Create("https://updates.example/DOCz/update/AXS/" + name);
+                    System.Net.WebRequest request = System.Net.WebRequest.Create(StaticElements.UpdatesLink + name);
                     response = request.GetResponse();
                     reader = response.GetResponseStream();
                 }

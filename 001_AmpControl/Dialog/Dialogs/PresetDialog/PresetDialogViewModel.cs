@@ -70,7 +70,8 @@ namespace Dialog.Dialogs.PresetDialog
 
         private void Save()
         {
-            if (string.IsNullOrWhiteSpace(this.PresetName))
+            // A blank name, or one that a file name can't hold, is ignored.
+            if (string.IsNullOrWhiteSpace(this.PresetName) || this.PresetName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
             {
                 return;
             }
