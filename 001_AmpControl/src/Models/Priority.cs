@@ -180,11 +180,10 @@ namespace AmpControl.Models
             this.Duck = duck;
             this.Release = release;
             this.IsStandby = isStandby;
-            // The flag is cleared before the last two setters, so a new Priority always ends up
-            // marked changed.
-            this.IsChanged = false;
             this.IsEmergency = isEmergency;
             this.TrimGain = trinGain;
+            // The flag is cleared after every setter, so a new Priority starts unchanged.
+            this.IsChanged = false;
         }
 
         #endregion

@@ -688,6 +688,7 @@ namespace AmpControl.ViewModels
             DeviceStatus = DeviceStatusType.None;
             IsCanUpdate = false;
             this._devUpdate = null;
+            this.IsOldVersion = false;
 
             this._checkTimer.Stop();
             this._updateTimer?.Stop();
@@ -944,7 +945,14 @@ namespace AmpControl.ViewModels
                 return;
             }
 
-            BinarySerialization.Serialize(new Amplifier(this), saveFileDialog.FileName);
+            try
+            {
+                BinarySerialization.Serialize(new Amplifier(this), saveFileDialog.FileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The preset could not be saved.\n" + ex.Message, "Error", MessageBoxButton.OK);
+            }
         }
 
         private void Open()
@@ -1040,6 +1048,7 @@ namespace AmpControl.ViewModels
                 }
                 catch
                 {
+                    response?.Close();
                     MessageBox.Show("Lost connection to server, please check the internet connection.", "Connection lost", MessageBoxButton.OK);
                     return;
                 }
@@ -1066,6 +1075,9 @@ namespace AmpControl.ViewModels
                     offset += bytesRead;
                 }
                 while (bytesRead > 0);
+
+                reader.Close();
+                response.Close();
 
                 // Get remaining bytes
                 int remaining = respBuffer.Length;

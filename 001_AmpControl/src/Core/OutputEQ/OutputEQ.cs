@@ -396,9 +396,7 @@ namespace AmpControl.Core.OutputEQ
                 responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)3 : (byte)10);
                 responseData.Add(0);
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(2));
-                // The cast applies before the multiply, so the fraction is dropped. For example,
-                // 2.7 becomes 2 and is sent as 20.
-                responseData.AddRange(BytesConverter.ConvertIntToByteArray((int)GainValue * 10));
+                responseData.AddRange(BytesConverter.ConvertIntToByteArray((int)(GainValue * 10)));
 
                 _isGainChanged = false;
             }
@@ -420,8 +418,7 @@ namespace AmpControl.Core.OutputEQ
             }
             else if (_isFilterChanged)
             {
-                // If no filter has IsChanged while the flag is set, index is -1, which would be
-                // sent as byte 255 and would throw on FiltersList[index].
+                // The flag is only set while a filter has IsChanged, so index finds that filter.
                 int index = FiltersList.IndexOf(FiltersList.FirstOrDefault(x => x.IsChanged));
 
                 responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)6 : (byte)13);
@@ -474,8 +471,7 @@ namespace AmpControl.Core.OutputEQ
         {
             int i = 11;
 
-            // Integer division drops tenths. For example, a raw value of 25 becomes gain 2.
-            GainValue = BytesConverter.ConvertByteToInt16(data[7], data[8]) / 10;
+            GainValue = BytesConverter.ConvertByteToInt16(data[7], data[8]) / 10.0;
 
             IsMuted = data[9] == 1;
             Polarity = data[10] == 1;
@@ -528,8 +524,9 @@ namespace AmpControl.Core.OutputEQ
 
             Init();
 
-            // A loaded preset marks the filters as pending even if no filter reports IsChanged,
-            // because DeviceLoaded may have suppressed the other flags.
+            // A loaded preset marks every filter as pending, because DeviceLoaded may have
+            // suppressed the other flags.
+            foreach (IFilter filter in FiltersList) filter.IsChanged = true;
             _isFilterChanged = true;
             IsChanged = true;
         }
