@@ -289,8 +289,7 @@ namespace UIControl
 
         /// <summary>
         /// Moves the collection-change subscription from the old collection to the new one, then
-        /// rebuilds the internal mirror list and renderers from scratch. Setting an empty
-        /// collection leaves the previous mirror in place.
+        /// rebuilds the internal mirror list and renderers from scratch and redraws.
         /// </summary>
         private void OnItemsSourceChanged(IEnumerable<IFilter> oldValue, IEnumerable<IFilter> newValue)
         {
@@ -304,33 +303,23 @@ namespace UIControl
                 incc.CollectionChanged += this.newValueINotifyCollectionChanged_CollectionChanged;
             }
 
+            if (_itemsSource.Count > 0)
+            {
+                OnRemoveAction();
+            }
             if (ItemsSource != null)
             {
-                if (ItemsSource.Count() > 0)
+                foreach (IFilter filter in newValue)
                 {
-                    if (_itemsSource.Count > 0)
-                    {
-                        OnRemoveAction();
-                    }
-                    foreach (IFilter filter in newValue)
-                    {
-                        OnAddAction(filter);
-                    }
-                    PlotData(true);
+                    OnAddAction(filter);
                 }
             }
-            else
-            {
-                if (_itemsSource.Count > 0)
-                {
-                    OnRemoveAction();
-                }
-            }
+            PlotData(true);
         }
 
         /// <summary>
-        /// Only the first item of Add and Remove events is handled. Move and Replace are ignored,
-        /// so the mirror can drift from the source on multi-item or reordering changes.
+        /// Only the first item of Add and Remove events is handled. Move and Replace rebuild the
+        /// mirror from the source. Every change is redrawn.
         /// </summary>
         private void newValueINotifyCollectionChanged_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -355,7 +344,18 @@ namespace UIControl
                         OnRemoveAction((IFilter)e.OldItems[0]);
                         break;
                     }
+                case NotifyCollectionChangedAction.Replace:
+                case NotifyCollectionChangedAction.Move:
+                    {
+                        OnRemoveAction();
+                        foreach (IFilter filter in ItemsSource)
+                        {
+                            OnAddAction(filter);
+                        }
+                        break;
+                    }
             }
+            PlotData(true);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace UIControl
             int index = _itemsSource.IndexOf(filter);
             _itemsSource.Remove(filter);
             filter.FilterChanged -= new FilterEvents.FilterChangedEventHandler(AudioFilter_FilterChanged);
-            _grdSigleFilter.Children.RemoveAt(index);
+            _grdSigleFilter?.Children.RemoveAt(index);
         }
 
         private void OnRemoveAction()
@@ -396,8 +396,7 @@ namespace UIControl
         }
 
         /// <summary>
-        /// Reset clears the mirror list but not the renderers in PART_SINGLEFILTER, so the two can
-        /// fall out of step.
+        /// Reset clears the mirror list and the renderers in PART_SINGLEFILTER together.
         /// </summary>
         private void OnResetAction()
         {
@@ -406,6 +405,7 @@ namespace UIControl
                 filter.FilterChanged -= new FilterEvents.FilterChangedEventHandler(AudioFilter_FilterChanged);
             }
             _itemsSource.Clear();
+            _grdSigleFilter?.Children.Clear();
         }
 
         private static void OnAxisColorPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -445,7 +445,7 @@ namespace UIControl
             {
                 return;
             }
-            control.OnAxisColorChanged();
+            control.PlotData(true);
         }
                 
         /// <summary>
@@ -670,8 +670,8 @@ namespace UIControl
                         Mouse.Capture(null);
                     }
                 }
-                e.Handled = true;
             }), System.Windows.Threading.DispatcherPriority.Render);
+            e.Handled = true;
         }
 
         /// <summary>
@@ -1028,21 +1028,20 @@ namespace UIControl
                     db = 0;
                     foreach (IFilter filter in _itemsSource)
                     {
-                        // An empty ModuleList is skipped so the sum stays aligned. The clamp to
-                        // +/-12 dB is applied to the running sum after each filter is added, not
-                        // only to the final total.
+                        // An empty ModuleList is skipped so the sum stays aligned.
                         if (filter.ModuleList.Count != 0)
                         {
                             db = db + (filter.ModuleList[j - 1]);
                         }
-                        if (db > MAX_BOOST)
-                        {
-                            db = MAX_BOOST;
-                        }
-                        else if (db < MIN_BOOST)
-                        {
-                            db = MIN_BOOST;
-                        }
+                    }
+                    // The clamp to +/-12 dB is applied to the final total only.
+                    if (db > MAX_BOOST)
+                    {
+                        db = MAX_BOOST;
+                    }
+                    else if (db < MIN_BOOST)
+                    {
+                        db = MIN_BOOST;
                     }
                 }
 

@@ -12,16 +12,14 @@ namespace UIControl.Converters
             if (values == null || values.Length == 0) return 0.0;
 
             // Expects six bindings in this order: value, max, min, segment count, gap count,
-            // invert flag. A wrong type or a shorter array throws here.
+            // invert flag. A wrong type or a shorter array throws here. Both settings of the
+            // flag scale the value the same way.
             var value = (double)values[0];
             var max = (double)values[1];
             var min = (double)values[2];
             var sectorNumb = (double)values[3];
             var gapCount = (double)values[4];
             var blockBarsInvertAxis = (bool)values[5];
-
-            if (!blockBarsInvertAxis)
-                return min;
 
             if (value > max)
                 value = max;
