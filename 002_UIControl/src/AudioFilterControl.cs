@@ -400,12 +400,7 @@ namespace UIControl
         /// </summary>
         private void OnResetAction()
         {
-            foreach (IFilter filter in _itemsSource)
-            {
-                filter.FilterChanged -= new FilterEvents.FilterChangedEventHandler(AudioFilter_FilterChanged);
-            }
-            _itemsSource.Clear();
-            _grdSigleFilter?.Children.Clear();
+            OnRemoveAction();
         }
 
         private static void OnAxisColorPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
