@@ -2,6 +2,7 @@ using AmpControl.Components.Constans;
 using AmpControl.Extensions;
 using AmpControl.Helpers.Services;
 using AmpControl.Models;
+using AmpControl.Types;
 using Caliburn.Micro;
 using Core.Converters;
 using Core.RelayCommand.Command;
@@ -123,7 +124,7 @@ public class InputEQViewModel : Screen
         // below throws, so this is only called while IsChanged is true.
         var index = FiltersList.IndexOf(FiltersList.FirstOrDefault(x => x.IsChanged)!);
         // Fixed header, then the filter index byte, then the payload size.
-        data.AddRange(new byte[] { 0x01, 0x02, 0x00, 0x02 });
+        data.AddRange(new byte[] { 0x01, (byte)DevParamType.InputEQ, 0x00, (byte)ParamType.FilterEQ });
         data.Add((byte)index);
         data.AddRange(FILTER_DATA_SIZE.ConvertIntToByteArray());
         data.AddRange(FilterService.SetFilterData(FiltersList[index]));

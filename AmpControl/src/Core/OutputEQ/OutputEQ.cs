@@ -3,6 +3,7 @@ using AmpControl.Core.Types;
 using AmpControl.Events;
 using AmpControl.Helpers.Services;
 using AmpControl.Models;
+using AmpControl.Types;
 using Caliburn.Micro;
 using Core.Converters;
 using Core.RelayCommand.Command;
@@ -381,7 +382,7 @@ namespace AmpControl.Core.OutputEQ
         /// index, a payload length and the payload. If nothing is pending, only the 3-byte header
         /// is returned.
         /// </summary>
-        public byte[] SetOutputEQData(AmpControl.Types.DevParamType type)
+        public byte[] SetOutputEQData(DevParamType type)
         {
             List<byte> responseData = new List<byte>();
 
@@ -393,7 +394,7 @@ namespace AmpControl.Core.OutputEQ
             {
                 // OutTop uses codes 3 to 8 and every other type uses 10 to 15 for the same
                 // sections.
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)3 : (byte)10);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.GainTop : (byte)ParamType.GainSub);
                 responseData.Add(0);
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(2));
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray((int)(GainValue * 10)));
@@ -402,7 +403,7 @@ namespace AmpControl.Core.OutputEQ
             }
             else if (_isMutedChanged)
             {
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)4 : (byte)11);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.MuteTop : (byte)ParamType.MuteSub);
                 responseData.Add(0);
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(1));
                 responseData.Add((byte)(IsMuted ? 1 : 0));
@@ -410,7 +411,7 @@ namespace AmpControl.Core.OutputEQ
             }
             else if (_isPolarityChanged)
             {
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)5 : (byte)12);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.PolarityTop : (byte)ParamType.PolaritySub);
                 responseData.Add(0);
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(1));
                 responseData.Add((byte)(Polarity ? 1 : 0));
@@ -421,7 +422,7 @@ namespace AmpControl.Core.OutputEQ
                 // The flag is only set while a filter has IsChanged, so index finds that filter.
                 int index = FiltersList.IndexOf(FiltersList.FirstOrDefault(x => x.IsChanged));
 
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)6 : (byte)13);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.FilterEQTop : (byte)ParamType.FilterEQSub);
                 responseData.Add((byte)index); //Номер фильтра
 
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(8));//Длинна
@@ -435,7 +436,7 @@ namespace AmpControl.Core.OutputEQ
             }
             else if (_isLimiterChanged)
             {
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)7 : (byte)14);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.RMSLimiterTop : (byte)ParamType.RMSLimiterSub);
                 responseData.Add(0);
 
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(5));
@@ -446,7 +447,7 @@ namespace AmpControl.Core.OutputEQ
             }
             else if (_isDelayChanged)
             {
-                responseData.Add(type == AmpControl.Types.DevParamType.OutTop ? (byte)8 : (byte)15);
+                responseData.Add(type == DevParamType.OutTop ? (byte)ParamType.DelayTop : (byte)ParamType.DelaySub);
                 responseData.Add(0);
                 responseData.AddRange(BytesConverter.ConvertIntToByteArray(5));
                 responseData.AddRange(DelayService.SetDelayData(DelayValue));
