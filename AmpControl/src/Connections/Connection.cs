@@ -159,12 +159,10 @@ public class Connection
         }
         byte[] receiveData = new byte[HID_FEATURE_MESSAGE_SIZE];
         List<byte> message = new List<byte>();
-        Int16 dlength = (Int16)data.Length;
-        int startIndex = (int)count;
 
         message.Add(FRAME_COUNTER_INIT_VALUE);
-        message.AddRange(startIndex.ConvertIntToByteArray());
-        message.AddRange(((int)dlength).ConvertIntToByteArray());
+        message.AddRange(count.ConvertIntToByteArray());
+        message.AddRange(data.Length.ConvertIntToByteArray());
         message.AddRange(data);
 
         if (usb.Ready())

@@ -56,7 +56,7 @@ namespace AmpControl.ViewModels
         private string _savePath;
         private static Mutex singleInstanceMutex;
         private bool _isDataPrepared;
-        private bool _isIniсializationed;
+        private bool _isInicializationed;
         private bool _isOldVersion;
         private bool _isUpdateing;
         private bool _isNoNetworkConnection;
@@ -1029,7 +1029,7 @@ namespace AmpControl.ViewModels
             {
                 try
                 {
-                    CompletedDownloadedUpdatesList(XmlSerialization.Deserialize(StaticElements.UpdatesLink + name, this.usb.ActiveDevice.Model.ToString(), (int)this.usb.ActiveDevice.HW_Version));
+                    CompletedDownloadedUpdatesList(XmlSerialization.Deserialize(StaticElements.UpdatesLink + name, this.usb.ActiveDevice.Model.ToString(), this.usb.ActiveDevice.HW_Version));
                 }
                 catch
                 {
