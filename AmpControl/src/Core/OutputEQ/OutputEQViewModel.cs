@@ -18,7 +18,7 @@ namespace AmpControl.Core.OutputEQ
     /// non-admin user sets IsBlocked until Edit or Reset clears it.
     /// </summary>
     [Export(typeof(OutputEQViewModel))]
-    public class OutputEQViewModel : global::Caliburn.Micro.Conductor<Caliburn.Micro.IScreen>.Collection.OneActive
+    public class OutputEQViewModel : Conductor<IScreen>.Collection.OneActive
     {
         private IDialogService _dialogService = new DialogService();
         private OutputEQ _outputEQ;
