@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows;
 using System.Windows.Input;
 using System.Numerics;
@@ -182,8 +181,7 @@ namespace UIControl
         }
         private DragSide dragSide = DragSide.None;
         /// <summary>
-        /// These constants set the plotted dB range and the clamp for the summed curve. map calls
-        /// elsewhere hard-code 12 and -12, so changing them here alone would desynchronise the axis
+        /// These constants set the plotted dB range, the clamp for the summed curve and the axis
         /// lines.
         /// </summary>
         const int MAX_BOOST = 12;
@@ -239,7 +237,7 @@ namespace UIControl
                     // would all resolve to the first one's renderer.
                     PointRenderer p = _grdSigleFilter.Children[incident.ItemsSource.IndexOf(filter)] as PointRenderer;
 
-                    Point point = (e as MouseEventArgs).GetPosition(sender as UIElement);
+                    Point point = e.GetPosition(sender as UIElement);
 
                     HitTestResult result = VisualTreeHelper.HitTest(p, point);
                     if (result != null)
@@ -365,7 +363,6 @@ namespace UIControl
         private void OnAddAction(IFilter filter)
         {
             _itemsSource.Add(filter);
-            string x = Name.ToString();
             filter.FilterChanged += new FilterEvents.FilterChangedEventHandler(AudioFilter_FilterChanged);
             if (_grdSigleFilter != null)
             {
@@ -451,10 +448,6 @@ namespace UIControl
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-
-            string x = Name.ToString();
-
-            var y = new Thumb();
 
             _grdroot = this.Template.FindName("PART_ROOT", this) as Grid;
             _grdaxis = this.Template.FindName("PART_AXIS", this) as Grid;
@@ -581,18 +574,18 @@ namespace UIControl
                         pointfiltro = MAX_BOOST;
                     }
 
-                    Point ptbottom = pointfiltro < 0 ? new Point(point.X, map(12, -12, ActualHeight, 0, -pointfiltro - 6)) : new Point(point.X, map(12, -12, ActualHeight, 0, -pointfiltro + 6));
+                    Point ptbottom = pointfiltro < 0 ? new Point(point.X, map(MAX_BOOST, MIN_BOOST, ActualHeight, 0, -pointfiltro - 6)) : new Point(point.X, map(MAX_BOOST, MIN_BOOST, ActualHeight, 0, -pointfiltro + 6));
                     if (e.LeftButton == MouseButtonState.Pressed)
                     {
                         Mouse.Capture(this);
                         if (isFirstHitTest)
                         {
-                            VisualTreeHelper.HitTest(this, null, new HitTestResultCallback(myCallback), new PointHitTestParameters(point));
+                            VisualTreeHelper.HitTest(this, null, new HitTestResultCallback(HitTestCallback), new PointHitTestParameters(point));
                             startPoint = e.GetPosition(_grdFilter);
                             // Q offset in pixels: Q 0.1 to 10 maps across 140 pixels. Example: Q 1
                             // gives about 12.7 px. It is captured once at drag start so the Q
                             // handle moves relative to where it was grabbed.
-                            qOffset = map(10, 0.1, 140, 0, (double)selectedFilter.Q);
+                            qOffset = map(10, 0.1, 140, 0, selectedFilter.Q);
                         }
 
                         switch (dragSide)
@@ -673,7 +666,7 @@ namespace UIControl
         /// Hit-test callback; it stops at the first visual that is one of the drag parts and
         /// records which one it was.
         /// </summary>
-        private HitTestResultBehavior myCallback(HitTestResult result)
+        private HitTestResultBehavior HitTestCallback(HitTestResult result)
         {
             return HitTestCommand(result.VisualHit);
         }
@@ -916,7 +909,7 @@ namespace UIControl
             {
                 if (i != 0)
                 {
-                    double pos = map(12, -12, ActualHeight, 0, i);
+                    double pos = map(MAX_BOOST, MIN_BOOST, ActualHeight, 0, i);
 
                     vline.Add(new Line());
                     vline[h].X1 = 0;
@@ -1327,7 +1320,7 @@ namespace UIControl
             Complex z;
             try
             {
-                double dgain = Math.Pow(10, ((double)boost / SUB));
+                double dgain = Math.Pow(10, (boost / SUB));
                 double c = 2 * Math.PI * fzero;
                 // nf is the frequency normalised to the filter centre (f / fzero). The 2*pi
                 // factors cancel, so nf = 1 exactly at fzero.
@@ -1342,8 +1335,8 @@ namespace UIControl
                     case FilterType.PEQ:
                         // The peak branch's result depends only on nf, dgain and Q. At nf = 1 the
                         // real part reduces to dgain squared.
-                        re = (Math.Pow(1 - Math.Pow(nf, 2), 2) + (Math.Pow(nf * ((double)1 / (dgain * Q)), 2)));
-                        im = Math.Pow(nf / Q, 2) + Math.Pow(((double)1 - Math.Pow(nf, 2)), 2);
+                        re = (Math.Pow(1 - Math.Pow(nf, 2), 2) + (Math.Pow(nf * (1 / (dgain * Q)), 2)));
+                        im = Math.Pow(nf / Q, 2) + Math.Pow((1 - Math.Pow(nf, 2)), 2);
                         mod = (1 - Math.Pow(nf, 2)) * (((dgain * nf) / Q) - (nf / (dgain * Q)));
                         z = new Complex(im / re, mod / re);
                         break;
