@@ -18,7 +18,7 @@ namespace UIControl
         public static readonly DependencyProperty StateProperty =
             DependencyProperty.Register("State", typeof(DeviceStatusType), typeof(DeviceStatusControl), new FrameworkPropertyMetadata(DeviceStatusType.UnActive, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnStateChanged));
 
-        public static readonly DependencyProperty CornerRadiusProperty =
+        public static readonly DependencyProperty RadiusProperty =
             DependencyProperty.Register("Radius", typeof(CornerRadius), typeof(DeviceStatusControl));
 
         public static readonly DependencyProperty StatusDescriptionProperty =
@@ -26,8 +26,8 @@ namespace UIControl
 
         public CornerRadius Radius
         {
-            get { return (CornerRadius)GetValue(CornerRadiusProperty); }
-            set { SetValue(CornerRadiusProperty, value); }
+            get { return (CornerRadius)GetValue(RadiusProperty); }
+            set { SetValue(RadiusProperty, value); }
         }
 
         public DeviceStatusType State

@@ -14,7 +14,7 @@ public class LedControl : Control
     /// <summary>
     /// Registered as "Radius" to match the wrapper, so XAML and bindings use that name.
     /// </summary>
-    public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(
+    public static readonly DependencyProperty RadiusProperty = DependencyProperty.Register(
         nameof(Radius),
         typeof(CornerRadius),
         typeof(LedControl)
@@ -28,8 +28,8 @@ public class LedControl : Control
 
     public CornerRadius Radius
     {
-        get => (CornerRadius)GetValue(CornerRadiusProperty);
-        set => SetValue(CornerRadiusProperty, value);
+        get => (CornerRadius)GetValue(RadiusProperty);
+        set => SetValue(RadiusProperty, value);
     }
 
     static LedControl()
