@@ -228,21 +228,21 @@ namespace UIControl
         /// </summary>
         private void MouseLeftButtonUpHandler(object sender, MouseButtonEventArgs e)
         {
-            AudioFilterControl incident = sender as AudioFilterControl;
-            if (dragSide == DragSide.None && incident.ItemsSource != null)
+            AudioFilterControl control = sender as AudioFilterControl;
+            if (dragSide == DragSide.None && control.ItemsSource != null)
             {
-                foreach (IFilter filter in incident.ItemsSource)
+                foreach (IFilter filter in control.ItemsSource)
                 {
                     // The renderer index is found with IndexOf, so duplicate filter instances
                     // would all resolve to the first one's renderer.
-                    PointRenderer p = _grdSigleFilter.Children[incident.ItemsSource.IndexOf(filter)] as PointRenderer;
+                    PointRenderer p = _grdSigleFilter.Children[control.ItemsSource.IndexOf(filter)] as PointRenderer;
 
                     Point point = e.GetPosition(sender as UIElement);
 
                     HitTestResult result = VisualTreeHelper.HitTest(p, point);
                     if (result != null)
                     {
-                        incident.SelectedFilter = incident.ItemsSource[incident.ItemsSource.IndexOf(filter)];
+                        control.SelectedFilter = control.ItemsSource[control.ItemsSource.IndexOf(filter)];
                     }
                 }
             }

@@ -220,14 +220,14 @@ namespace AmpControl.Models
         /// Builds one of four spread default bands by index: 0 is 100 Hz, 1 is 500, 2 is 2000, 3 is
         /// 5000.
         /// </summary>
-        public Filter(int frequencyDiference)
+        public Filter(int bandIndex)
         {
             this.IsFilterEnable = false;
             this.EQFilterType = FilterType.PEQ;
             this.Boost = 0;
             this.Q = 1;
             // An index outside 0 to 3 leaves Frequency at 0.
-            switch (frequencyDiference)
+            switch (bandIndex)
             {
                 case 0:
                     this.Frequency = 100;
